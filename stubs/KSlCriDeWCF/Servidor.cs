@@ -10,7 +10,8 @@ using KSlCriDeBD.ServiceReference;
 
 namespace KSlCriDeWCF
 {
-  [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+  // Mono sends a FaultException's own message only with exception detail in faults.
+  [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
   public class Servidor : IKSlCriDeWCF
   {
     public static readonly List<string> Llamadas = new List<string>();
@@ -110,7 +111,7 @@ namespace KSlCriDeWCF
 
     public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
     {
-      Registra("ProgramLogin", pDataIN);
+      Registra("ProgramLogin", (object)pDataIN);
       pDataOUT = pDataIN;
       if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
       {
@@ -124,7 +125,7 @@ namespace KSlCriDeWCF
 
     public int Generic(object[] pDataIN, out object[] pDataOUT)
     {
-      Registra("Generic", pDataIN);
+      Registra("Generic", (object)pDataIN);
       pDataOUT = pDataIN;
       return pDataIN.Length;
     }
@@ -148,19 +149,19 @@ namespace KSlCriDeWCF
 
     public int GenerarRMT(object[] pDataIN)
     {
-      Registra("GenerarRMT", pDataIN);
+      Registra("GenerarRMT", (object)pDataIN);
       return pDataIN.Length;
     }
 
     public void AsignaEmpresa(object[] pDataIN)
     {
-      Registra("AsignaEmpresa", pDataIN);
+      Registra("AsignaEmpresa", (object)pDataIN);
       Empresa = pDataIN[0];
     }
 
     public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
     {
-      Registra("EjecutarSQL", pDataIN);
+      Registra("EjecutarSQL", (object)pDataIN);
       pDataOUT = pDataIN;
       pStError = string.IsNullOrEmpty(Convert.ToString(pDataIN[0])) ? "Sentencia vacía" : "";
       return pStError == "" ? 0 : 1;
