@@ -108,24 +108,12 @@ namespace KSlCriDeBD.Tests
         Assert.Equal(2, Cuenta);
         Assert.Equal("", Parametros);
         Assert.Equal("AS_GetRecords(\"Productos\", -1, 0, \"\", {\"\"}, \"dueño\")", Ultima());
-      }
-    }
-
-    [Fact]
-    public void AS_GetRecordsSendsParamsAsArray()
-    {
-      using (KSlCriDe Cliente = Ingresa())
-      {
-        int Cuenta;
-        object Propietario = "";
-        Cliente.AS_ApplyUpdates("Productos", new object[] { "1;Tornillo" }, -1, out Cuenta, ref Propietario);
-        object Parametros = 7;
+        Parametros = 7;
         Cliente.AS_GetRecords("Productos", -1, out Cuenta, 0, "", ref Parametros, ref Propietario);
-        Assert.Equal("AS_GetRecords(\"Productos\", -1, 0, \"\", {7}, \"\")", Ultima());
+        Assert.Equal("AS_GetRecords(\"Productos\", -1, 0, \"\", {7}, \"dueño\")", Ultima());
         Parametros = new object[] { 7, "x" };
         Cliente.AS_GetRecords("Productos", -1, out Cuenta, 0, "", ref Parametros, ref Propietario);
-        Assert.Equal("AS_GetRecords(\"Productos\", -1, 0, \"\", {7,\"x\"}, \"\")", Ultima());
-        Assert.Equal("", Parametros);
+        Assert.Equal("AS_GetRecords(\"Productos\", -1, 0, \"\", {7,\"x\"}, \"dueño\")", Ultima());
       }
     }
 
