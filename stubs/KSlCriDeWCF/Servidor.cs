@@ -31,7 +31,7 @@ namespace KSlCriDeWCF
     public static ServiceHost Inicia(string direccion)
     {
       ServiceHost Host = new ServiceHost(typeof(Servidor));
-      TiposConocidos.Aplica(Host.AddServiceEndpoint(typeof(IKSlCriDeWCF), new NetTcpBinding(SecurityMode.None), direccion).Contract);
+      TiposConocidos.Aplica(Host.AddServiceEndpoint(typeof(IKSlCriDeWCF), new NetTcpBinding(SecurityMode.Transport), direccion).Contract);
       Host.Open();
       return Host;
     }

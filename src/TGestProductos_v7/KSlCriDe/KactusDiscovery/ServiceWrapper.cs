@@ -13,7 +13,7 @@ namespace KactusDiscovery
 
     public ServiceWrapper(string valueA, string valueB)
     {
-      ChannelFactory<T> Fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(valueA + "/" + valueB));
+      ChannelFactory<T> Fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(valueA + "/" + valueB));
       TiposConocidos.Aplica(Fabrica.Endpoint.Contract);
       Channel = Fabrica.CreateChannel();
     }
