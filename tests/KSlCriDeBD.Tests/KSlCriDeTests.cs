@@ -75,7 +75,7 @@ namespace KSlCriDeBD.Tests
         Assert.Equal(1, Cliente.ProgramLogin(new object[] { "", "clave" }, out Datos, out Error));
         Assert.Equal("Usuario o clave no válidos", Error);
         Host.Abort();
-        Assert.Equal(0, Cliente.ProgramLogin(new object[] { "ana", "clave" }, out Datos, out Error));
+        Assert.Equal(1, Cliente.ProgramLogin(new object[] { "ana", "clave" }, out Datos, out Error));
         Assert.Equal(0, Datos);
         Assert.NotEmpty(Error);
       }

@@ -248,13 +248,13 @@ namespace KSlCriDeBD
       {
         p_data_out = 0;
         p_txtError = e.Message;
-        return 0;
+        return 1;
       }
       catch (System.TimeoutException e)
       {
         p_data_out = 0;
         p_txtError = e.Message;
-        return 0;
+        return 1;
       }
       catch (Exception e)
       {
