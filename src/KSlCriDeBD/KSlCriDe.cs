@@ -20,8 +20,8 @@ namespace KSlCriDeBD
     private object g_data_in;
     private object g_data_out;
     private string g_Txterror;
-    private string g_valueA;
-    private string g_valueB;
+    private string g_direccion;
+    private string g_servicio;
 
     public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
     {
@@ -472,16 +472,16 @@ namespace KSlCriDeBD
 
     private void InicializaServer()
     {
-      this.Set_Appserver(g_valueA, g_valueB);
+      this.Set_Appserver(g_direccion, g_servicio);
       if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
         throw new COMException(g_Txterror);
     }
 
-    public void Set_Appserver(string valueA, string valueB)
+    public void Set_Appserver(string direccion, string servicio)
     {
-      g_valueA = valueA;
-      g_valueB = valueB;
-      com = new KactusDiscovery.ServiceWrapper<IKSlCriDeWCF>(valueA, valueB).Channel;
+      g_direccion = direccion;
+      g_servicio = servicio;
+      com = new KactusDiscovery.ServiceWrapper<IKSlCriDeWCF>(direccion, servicio).Channel;
     }
 
     private void OnChannelFaulted(object sender, EventArgs e)

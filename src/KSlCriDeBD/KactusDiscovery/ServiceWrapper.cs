@@ -11,9 +11,9 @@ namespace KactusDiscovery
   {
     public T Channel { get; private set; }
 
-    public ServiceWrapper(string valueA, string valueB)
+    public ServiceWrapper(string direccion, string servicio)
     {
-      ChannelFactory<T> Fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(valueA + "/" + valueB));
+      ChannelFactory<T> Fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(direccion + "/" + servicio));
       TiposConocidos.Aplica(Fabrica.Endpoint.Contract);
       Channel = Fabrica.CreateChannel();
     }
