@@ -125,7 +125,7 @@ namespace KSlCriDeBD
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + Message);
+        throw new COMException(e.GetType().FullName + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -151,7 +151,7 @@ namespace KSlCriDeBD
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + Message);
+        throw new COMException(e.GetType().FullName + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -176,7 +176,7 @@ namespace KSlCriDeBD
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + Message);
+        throw new COMException(e.GetType().FullName + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -200,7 +200,7 @@ namespace KSlCriDeBD
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + Message);
+        throw new COMException(e.GetType().FullName + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -223,7 +223,7 @@ namespace KSlCriDeBD
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + Message);
+        throw new COMException(e.GetType().FullName + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -287,11 +287,11 @@ namespace KSlCriDeBD
       }
       catch (System.ServiceModel.CommunicationException e)
       {
-        throw new COMException(e.GetType().FullName + Message);
+        throw new COMException(e.GetType().FullName + MensajeInactividad);
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + Message);
+        throw new COMException(e.GetType().FullName + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -310,11 +310,11 @@ namespace KSlCriDeBD
       }
       catch (System.ServiceModel.CommunicationException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -334,11 +334,11 @@ namespace KSlCriDeBD
       }
       catch (System.ServiceModel.CommunicationException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -361,11 +361,11 @@ namespace KSlCriDeBD
       }
       catch (System.ServiceModel.CommunicationException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -387,11 +387,11 @@ namespace KSlCriDeBD
       }
       catch (System.ServiceModel.CommunicationException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -412,11 +412,11 @@ namespace KSlCriDeBD
       }
       catch (System.ServiceModel.CommunicationException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (System.TimeoutException e)
       {
-        throw new COMException(e.GetType().FullName + "  " + Message);
+        throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception e)
       {
@@ -462,7 +462,7 @@ namespace KSlCriDeBD
       }
     }
 
-    private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+    private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
 
