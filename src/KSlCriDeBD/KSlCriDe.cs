@@ -378,8 +378,7 @@ namespace KSlCriDeBD
       try
       {
         object[] Objeto = (object[])pDataIN;
-        int Valor = com.GenerarRMT(Objeto);
-        return Valor;
+        return com.GenerarRMT(Objeto);
       }
       catch (System.ServiceModel.FaultException e)
       {
